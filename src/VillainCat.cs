@@ -67,7 +67,7 @@ public class VillainCat : Cat
             }
         }
         // Sleep is shown only during the player's turn, while the cat waits for the enemy turn.
-        if (m_tired && !Find.s_theLevel.PlayerTurn)
+        if (m_tired && Find.s_theLevel.PlayerTurn)
         {
             //Play sleep
             m_animator.SetBool("tired", true);
