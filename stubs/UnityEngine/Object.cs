@@ -136,10 +136,6 @@ namespace UnityEngine
             EngineLoop.Register(this);
         }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public Transform transform { get; }
 
         public bool activeSelf
@@ -271,7 +267,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return m_parent; }
-            set { SetParent(value); }
         }
 
         internal List<Transform> Children
