@@ -70,12 +70,11 @@ public class AudioManager : MonoBehaviour
         masterVolume = newMasterVolume;
         musicVolume = newMusicVolume;
         sfxVolume = newSFXVolume;
-        // Converts the 0-1 linear value to decibels: 0.5 gives about -6 dB and 1 gives 0 dB. A
-        // value of 0 gives Log10 of zero, which is negative infinity, so callers should keep
-        // volumes above zero.
-        mixer.SetFloat("MasterVolume", Mathf.Log10(masterVolume) * 20);
-        mixer.SetFloat("MusicVolume", Mathf.Log10(musicVolume) * 20);
-        mixer.SetFloat("SFXVolume", Mathf.Log10(sfxVolume) * 20);
+        // Converts the 0-1 linear value to decibels: 0.5 gives about -6 dB and 1 gives 0 dB.
+        // Values at or below 0.0001 give the -80 dB floor.
+        mixer.SetFloat("MasterVolume", Mathf.Log10(Mathf.Max(masterVolume, 0.0001f)) * 20);
+        mixer.SetFloat("MusicVolume", Mathf.Log10(Mathf.Max(musicVolume, 0.0001f)) * 20);
+        mixer.SetFloat("SFXVolume", Mathf.Log10(Mathf.Max(sfxVolume, 0.0001f)) * 20);
     }
 
     public void PlayMusic(string name)

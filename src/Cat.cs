@@ -30,9 +30,9 @@ public class Cat : MonoBehaviour
     {
         public Vector2Int m_position;
         /// <summary>
-        /// Set to the start distance plus the Manhattan estimate at construction and never updated.
-        /// Fcost then adds the start distance again, so the real distance counts twice in the
-        /// ordering.
+        /// Set to the start distance plus the Manhattan estimate, and moved with the start distance
+        /// when a shorter path is found. Fcost then adds the start distance again, so the real
+        /// distance counts twice in the ordering.
         /// </summary>
         public int m_selectionWeight;
         public int m_shortestDistance;
@@ -178,12 +178,18 @@ public class Cat : MonoBehaviour
             m_pushed = true;
 
             SetTurnState(CatTurnState.Moving);
+            m_lastMoveTarget = m_position; // The push starts from the tile the cat stands on
             m_moveTarget = m_movePath[0]; // Get a target to start with
             m_movePath.RemoveAt(0); // Remove the path made for
 
             return true;
         }
 
+        // A slide that is blocked at once ends the push, as reaching the end of its path does.
+        if (m_pushed)
+        {
+            SetTurnState(CatTurnState.Idle);
+        }
         m_pushed = false;
         return false;
     }
@@ -471,8 +477,9 @@ public class Cat : MonoBehaviour
                 openList.Add(unknownNode);
             }
 
-            // The parent is updated only when the new path is shorter. Its stored heuristic is not
-            // recomputed; the node keeps the value set when it was first seen.
+            // The parent is updated only when the new path is shorter, and the selection weight
+            // drops by the same amount as the start distance.
+            unknownNode.m_selectionWeight += cost - unknownNode.m_shortestDistance;
             unknownNode.m_parentNode = currentNode;
             unknownNode.m_shortestDistance = cost;
         }
@@ -568,8 +575,7 @@ public class Cat : MonoBehaviour
             }
             else
             {
-                // The direction of the last step is used to carry on a slide. A path with only one
-                // step leaves m_lastMoveTarget at an older value, so the direction can be wrong.
+                // The direction of the last step is used to carry on a slide.
                 Vector2Int lastTargetDirection = m_moveTarget - m_lastMoveTarget;
 
                 // Check if we are on ice, then slide if thats the case

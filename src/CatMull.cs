@@ -26,13 +26,14 @@ public class CatMull : MonoBehaviour
         if (currentTime >= 1)
         {
             //swapping the array
+            Vector3 firstPosition = listOfPositions[0];
             listOfPositions[0] = listOfPositions[1];
             listOfPositions[1] = listOfPositions[2];
             listOfPositions[2] = listOfPositions[3];
-            listOfPositions[3] = listOfPositions[0];
+            listOfPositions[3] = firstPosition;
 
             currentTime = 0;
-            // Three segments make one loop. After four loops the mask object is raised by the
+            // Three segments count as one loop. After four loops the mask object is raised by the
             // initial gap between it and the particle, and the horizontal offset resets.
             if (currentIteration < 2)
             {

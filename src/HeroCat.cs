@@ -45,11 +45,12 @@ public class HeroCat : Cat
     // Update is called once per frame
     private void Update()
     {
-        // A drowned cat keeps only its drowned animation; the sleep handling below is skipped so
-        // the particles are never restarted.
+        // A drowned cat keeps only its drowned animation; its sleep particles stop and the sleep
+        // handling below is skipped so they are never restarted.
         if (m_drowned)
         {
             GetComponent<Animator>().SetBool("drowned", true);
+            m_sleepParticles.Stop();
             return;
         }
         if (m_exhausted)
@@ -326,13 +327,14 @@ public class HeroCat : Cat
     }
 
     /// <summary>
-    /// Fills m_attackLocations with the cells of living villains orthogonally next to this cat. The
-    /// list is not cleared here, so repeated calls add duplicates until FinishTurn clears it.
+    /// Fills m_attackLocations with the cells of living villains orthogonally next to this cat,
+    /// replacing the cells found at an earlier position.
     /// </summary>
     private bool CheckAttackableTiles()
     {
         List<Cat> villains = Find.s_theLevel.GetVillainCats();
         bool hasValidMove = false;
+        m_attackLocations.Clear();
 
         foreach (Cat cat in villains)
         {

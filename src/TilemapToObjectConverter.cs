@@ -37,9 +37,11 @@ public class TilemapToObjectConverter : MonoBehaviour
 
                 GameObject tile = null;
                 // Prefabs are picked by the tile asset's name, so renaming a tile asset needs a
-                // new case here; an empty cell gives a null tile and this lookup then throws.
-                switch (currTile.name)
+                // new case here; an empty cell gives a null tile and no prefab.
+                switch (currTile == null ? null : currTile.name)
                 {
+                    case null:
+                        break;
                     case "Square":
                         tile = Instantiate(squarePrefab, new Vector3(x, y), Quaternion.identity);
                         break;

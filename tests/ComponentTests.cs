@@ -78,6 +78,7 @@ public class ComponentTests
         tilemap.SetTile(new Vector3Int(0, 1), new TerrainTile { name = "Triangle" });
         tilemap.SetTile(new Vector3Int(1, 0), new TerrainTile { name = "Circle" });
         tilemap.SetTile(new Vector3Int(1, 1), new TerrainTile { name = "Square" });
+        tilemap.SetTile(new Vector3Int(2, 1), new TerrainTile { name = "Circle" });
         GameObject square = new GameObject("Square");
         GameObject circle = new GameObject("Circle");
         EngineLoop.MakePrefab(square);
@@ -92,7 +93,9 @@ public class ComponentTests
         List<GameObject> tiles = (List<GameObject>)typeof(TilemapToObjectConverter)
             .GetField("tiles", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
             .GetValue(converter);
-        Assert.Equal(4, tiles.Count);
+        Assert.Equal(6, tiles.Count);
+        Assert.Null(tiles[4]);
+        Assert.Equal(new Vector3(2, 1), tiles[5].transform.position);
         Assert.Equal("Square(Clone)", tiles[0].name);
         Assert.Null(tiles[1]);
         Assert.Equal("Circle(Clone)", tiles[2].name);
@@ -134,11 +137,15 @@ public class ComponentTests
         LevelHost.Set(catMull, "listOfPositions", new Vector3[] { p0, p1, p2, p3 });
         LevelHost.Set(catMull, "layerMask", mask);
 
+        // The fourth segment starts at the first point, one loop's step to the left.
+        bool passedFirstPoint = false;
         for (int frame = 0; frame < 60 * 13; frame++)
         {
             EngineLoop.RunFrame(LevelHost.c_frameTime);
+            passedFirstPoint |= frame < 60 * 4 && ((Vector2)particle.transform.position - new Vector2(-4, 0)).magnitude < 0.001f;
         }
 
+        Assert.True(passedFirstPoint);
         Assert.Equal(6f, mask.transform.position.y);
     }
 }

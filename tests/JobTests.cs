@@ -75,6 +75,19 @@ public class JobTests
         Assert.Equal(new[] { new Vector2Int(1, 2), new Vector2Int(1, 1), new Vector2Int(2, 1) }, visited);
         Assert.True(hero.m_exhausted);
         Assert.Equal(CatTurnState.Idle, hero.GetTurnState());
+
+        // Moved away from one villain and next to another, only the new one can be shoved.
+        host = Play.Start(
+            "########",
+            "#V.....#",
+            "#H..V..#",
+            "########");
+        hero = host.Level.GetHeroCats()[0];
+        host.Tap(1, 1);
+        host.Tap(3, 1, 1f);
+        host.Tap(1, 2, 0.1f);
+        Assert.False(hero.m_exhausted);
+        Assert.Equal(Play.Cells((4, 1)), Play.Highlighted("RedHighlight"));
     }
 
     [Fact]

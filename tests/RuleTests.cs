@@ -25,6 +25,18 @@ public class RuleTests
         Assert.Equal(new Vector2Int(3, 3), host.Level.GetVillainCats()[0].GridPosition);
         Assert.Equal(new Vector2Int(3, 2), host.Level.GetVillainCats()[1].GridPosition);
         Assert.Equal(new Vector2Int(6, 1), host.Level.GetVillainCats()[3].GridPosition);
+
+        // A shove of one tile onto ice, with a wall behind, leaves the villain there and idle.
+        host = Play.Start(
+            "H##",
+            "V##",
+            "*H.",
+            "###");
+        host.Tap(0, 3, 0.1f);
+        host.Tap(0, 2, 0.5f);
+
+        Assert.Equal(new Vector2Int(0, 1), host.Level.GetVillainCats()[0].GridPosition);
+        Assert.Equal(new Vector2Int(1, 1), host.Level.GetHeroCats()[1].GridPosition);
     }
 
     [Fact]

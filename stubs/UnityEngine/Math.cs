@@ -213,6 +213,7 @@ namespace UnityEngine
     {
         public static float Log10(float f) { return (float)Math.Log10(f); }
         public static float Min(float a, float b) { return a < b ? a : b; }
+        public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Abs(int value) { return Math.Abs(value); }
     }
 }
