@@ -232,19 +232,17 @@ public class Level : MonoBehaviour
                 StartLevelState();
             }
             UpdateLevelState();
-            bool win = true;
-            // The win and lose names are swapped relative to their results: every hero drowned
-            // calls LoseGame, and no villains left calls GameOver.
+            bool lose = true;
             foreach (Cat cat in m_heroCats)
             {
                 if (!cat.m_drowned)
-                    win = false;
+                    lose = false;
             }
-            bool lose = (m_villainCats.Count == 0);
+            bool win = (m_villainCats.Count == 0);
 
-            if (win)
-                LoseGame();
             if (lose)
+                LoseGame();
+            if (win)
                 GameOver();
         }
         Find.s_touchInput.EndFrame();
