@@ -163,22 +163,22 @@ public class Level : MonoBehaviour
     }
     public void UpdatePlayState()
     {
-        bool heroesDoneMoving = true;
+        bool catsDoneMoving = true;
         foreach (Cat cat in m_heroCats)
         {
             cat.OnUpdate();
             if(cat.GetTurnState() == CatTurnState.Moving)
-                heroesDoneMoving = false;
+                catsDoneMoving = false;
         }
 
         foreach (Cat cat in m_villainCats)
         {
             cat.OnUpdate();
             if(cat.GetTurnState() == CatTurnState.Moving)
-                heroesDoneMoving = false;
+                catsDoneMoving = false;
         }
         
-        if (heroesDoneMoving && m_nextTurnScheduled)
+        if (catsDoneMoving && m_nextTurnScheduled)
         {
             foreach (HeroCat cat in m_heroCats)
             {
