@@ -282,7 +282,6 @@ public class Cat : MonoBehaviour
     /// <returns></returns>
     protected List<Vector2Int> GetValidTilesInRange(TileWorldData data)
     {
-        TileWorldData d = Find.s_theTileWorldData;
         List<Vector2Int> validTilesInRange = new List<Vector2Int>();
         Queue<TileFillPair> travelQueue = new Queue<TileFillPair>();
 
@@ -303,19 +302,19 @@ public class Cat : MonoBehaviour
             {
                 validTilesInRange.Add(fillPair.m_position);
 
-                if (d.IsWalkable(fillPair.m_position + Vector2Int.down))
+                if (data.IsWalkable(fillPair.m_position + Vector2Int.down))
                 {
                     travelQueue.Enqueue(new TileFillPair(fuel - 1, fillPair.m_position + Vector2Int.down));
                 }
-                if (d.IsWalkable(fillPair.m_position + Vector2Int.right))
+                if (data.IsWalkable(fillPair.m_position + Vector2Int.right))
                 {
                     travelQueue.Enqueue(new TileFillPair(fuel - 1, fillPair.m_position + Vector2Int.right));
                 }
-                if (d.IsWalkable(fillPair.m_position + Vector2Int.left))
+                if (data.IsWalkable(fillPair.m_position + Vector2Int.left))
                 {
                     travelQueue.Enqueue(new TileFillPair(fuel - 1, fillPair.m_position + Vector2Int.left));
                 }
-                if (d.IsWalkable(fillPair.m_position + Vector2Int.up))
+                if (data.IsWalkable(fillPair.m_position + Vector2Int.up))
                 {
                     travelQueue.Enqueue(new TileFillPair(fuel - 1, fillPair.m_position + Vector2Int.up));
                 }

@@ -193,8 +193,7 @@ public class VillainCat : Cat
         if (Find.s_selectedCat == null && !m_exhausted)
         {
             Find.s_selectedCat = this;
-            Vector2Int pos = m_moveIntentTarget;
-            if (!StartMoveWithPathing(pos, data, true))
+            if (!StartMoveWithPathing(m_moveIntentTarget, data, true))
             {
                 // A villain that cannot path gives up its turn at once rather than blocking the
                 // others.
@@ -270,8 +269,7 @@ public class VillainCat : Cat
         base.AttackStart();
         List<Cat> heroes = Find.s_theLevel.GetHeroCats();
         m_pushedCat = null;
-        // The hero list holds only HeroCat instances, so this cast in the loop is valid.
-        foreach (HeroCat cat in heroes)
+        foreach (Cat cat in heroes)
         {
             if(cat.m_drowned)
                 continue;
